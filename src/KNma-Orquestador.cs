@@ -381,27 +381,27 @@ namespace KNmActheBD
         public object AS_DataRequest(string ProviderName, object Data)
         {
 
-            object[] _params;
-
-            // Any value other than DBNull is cast straight to object[], so a scalar or null Data
-            // raises an InvalidCastException or passes null through, and that is reported by the
-            // generic handler as a COMException.
-            if (!(Data is DBNull))
-            {
-                _params = (object[])Data;
-            }
-            else
-            {
-                _params = new object[1];
-                _params[0] = "";
-
-            }
-
-
+            object[] _params = null;
 
             try
 
             {
+
+                // Any value other than DBNull is cast straight to object[], so a scalar or null Data
+                // raises an InvalidCastException or passes null through, and that is reported by the
+                // generic handler as a COMException.
+                if (!(Data is DBNull))
+                {
+                    _params = (object[])Data;
+                }
+                else
+                {
+                    _params = new object[1];
+                    _params[0] = "";
+
+                }
+
+
 
                 return com.AS_DataRequest(ProviderName, _params);
 

@@ -52,25 +52,26 @@ namespace KNmActheBD.Tests
 
     /// <summary>
     /// Cada trabajo de KNmActhe, llamado como lo haría el cliente COM, contra el servidor de reemplazo.
+    /// Cada prueba abre su propio servidor: el listener net.tcp de Mono puede perder una conexión que
+    /// llega mientras cierra la sesión de otra.
     /// </summary>
-    public class PruebasKNmActhe : IClassFixture<Servidor>, IDisposable
+    public class PruebasKNmActhe : IDisposable
     {
+        private readonly Servidor servidor = new Servidor();
         private readonly KNmActhe acthe;
         private object owner = null;
         private object datos;
         private string error;
 
-        public PruebasKNmActhe(Servidor servidor)
+        public PruebasKNmActhe()
         {
             acthe = servidor.Conectar("ana");
         }
 
-        /// <summary>
-        /// Cierra la sesión: el servidor atiende pocas sesiones a la vez.
-        /// </summary>
         public void Dispose()
         {
             acthe.Dispose();
+            servidor.Dispose();
         }
 
         [Fact]
@@ -211,43 +212,31 @@ namespace KNmActheBD.Tests
         [Fact]
         public void Reconexion_VuelveAEntrarYResponde()
         {
-            using (Servidor propio = new Servidor())
-            {
-                KNmActhe cliente = propio.Conectar("eva");
-                propio.Host.Close();
-                propio.Host = ServidorKNmActhe.Program.Abrir(propio.Puerto);
-                int recs;
-                object parametros = new object[] { "x" };
-                Assert.Equal("prov|c|{x}|eva", cliente.AS_GetRecords("prov", -1, out recs, 0, "c", ref parametros, ref owner));
-            }
+            servidor.Host.Close();
+            servidor.Host = ServidorKNmActhe.Program.Abrir(servidor.Puerto);
+            int recs;
+            object parametros = new object[] { "x" };
+            Assert.Equal("prov|c|{x}|ana", acthe.AS_GetRecords("prov", -1, out recs, 0, "c", ref parametros, ref owner));
         }
 
         [Fact]
         public void Reconexion_LoginRechazadoEsCOMException()
         {
-            using (Servidor propio = new Servidor())
-            {
-                KNmActhe cliente = propio.Conectar("eva");
-                cliente.ProgramLogin(new object[] { "eva", "" }, out datos, out error);
-                propio.Host.Close();
-                propio.Host = ServidorKNmActhe.Program.Abrir(propio.Puerto);
-                Assert.Equal("Usuario y clave son obligatorios", Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error)).Message);
-            }
+            acthe.ProgramLogin(new object[] { "ana", "" }, out datos, out error);
+            servidor.Host.Close();
+            servidor.Host = ServidorKNmActhe.Program.Abrir(servidor.Puerto);
+            Assert.Equal("Usuario y clave son obligatorios", Assert.Throws<COMException>(() => acthe.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error)).Message);
         }
 
         [Fact]
         public void ServidorCaido_SinReintento()
         {
-            using (Servidor propio = new Servidor())
-            {
-                KNmActhe login = propio.Conectar("eva");
-                KNmActhe generic = propio.Conectar("eva");
-                propio.Host.Close();
-                Assert.Equal(0, login.ProgramLogin(new object[] { "eva", "clave" }, out datos, out error));
-                Assert.Equal(0, datos);
-                Assert.NotEmpty(error);
-                Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", Assert.Throws<COMException>(() => generic.Generic(new object[] { "a" }, out datos)).Message);
-            }
+            KNmActhe otro = servidor.Conectar("eva");
+            servidor.Host.Close();
+            Assert.Equal(0, acthe.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
+            Assert.Equal(0, datos);
+            Assert.NotEmpty(error);
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", Assert.Throws<COMException>(() => otro.Generic(new object[] { "a" }, out datos)).Message);
         }
 
         [Fact]

@@ -143,8 +143,8 @@ namespace KNmActheBD
 
 
         /// <summary>
-        /// Each call builds a new channel from the two values and replaces the current one without
-        /// closing it; the values are kept for InicializaServer.
+        /// Each call builds a new channel from the two values and replaces the current one, which is
+        /// aborted; the values are kept for InicializaServer.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
 
@@ -155,6 +155,8 @@ namespace KNmActheBD
             g_valueB = valueB;
 
             KactusDiscovery.ServiceWrapper<IKNmActheWCF> _channel = new KactusDiscovery.ServiceWrapper<IKNmActheWCF>(valueA, valueB);
+
+            if (this.com != null) ((IClientChannel)this.com).Abort();
 
             this.com = _channel.Channel;
 
@@ -243,11 +245,11 @@ namespace KNmActheBD
 
             {
 
+                // The server may already have applied the delta, so it is not resent; the channel
+                // is rebuilt for the next call.
                 InicializaServer();
 
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                return result == null ? DBNull.Value : result;
+                throw new COMException(t.GetType().FullName + Message);
 
             }
 
@@ -1235,16 +1237,10 @@ namespace KNmActheBD
             catch (TimeoutException t)
 
             {
+                // The statement may already have run on the server, so it is not sent again; the
+                // channel is rebuilt for the next call.
                 InicializaServer();
-                object[] _pDataIN = (object[])pDataIN;
-
-                object[] vecout = null;
-
-                int intRes = com.EjecutarSQL(_pDataIN, out vecout, out pStError);
-
-                pDataOUT = vecout;
-
-                return intRes;
+                throw new COMException(t.GetType().FullName + "  " + this.Message);
 
             }
 

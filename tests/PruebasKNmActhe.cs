@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using Xunit;
 
 namespace KNmActheBD.Tests
@@ -51,6 +53,20 @@ namespace KNmActheBD.Tests
     }
 
     /// <summary>
+    /// Consola del servidor que tarda en escribir la primera línea, como un servidor lento.
+    /// </summary>
+    public sealed class ConsolaLenta : StringWriter
+    {
+        private int lineas;
+
+        public override void WriteLine(string value)
+        {
+            base.WriteLine(value);
+            if (Interlocked.Increment(ref lineas) == 1) Thread.Sleep(2000);
+        }
+    }
+
+    /// <summary>
     /// Cada trabajo de KNmActhe, llamado como lo haría el cliente COM, contra el servidor de reemplazo.
     /// Cada prueba abre su propio servidor: el listener net.tcp de Mono puede perder una conexión que
     /// llega mientras cierra la sesión de otra.
@@ -72,6 +88,28 @@ namespace KNmActheBD.Tests
         {
             acthe.Dispose();
             servidor.Dispose();
+        }
+
+        /// <summary>
+        /// Hace una llamada que el servidor atiende después de que vence el tiempo de espera del
+        /// canal, acortado a un segundo; devuelve las líneas que escribió el servidor.
+        /// </summary>
+        private string Lento(Action llamada)
+        {
+            object canal = typeof(KNmActhe).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(acthe);
+            ((IContextChannel)canal).OperationTimeout = TimeSpan.FromSeconds(1);
+            TextWriter consola = Console.Out;
+            ConsolaLenta lineas = new ConsolaLenta();
+            Console.SetOut(lineas);
+            try
+            {
+                Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", Assert.Throws<COMException>(llamada).Message);
+            }
+            finally
+            {
+                Console.SetOut(consola);
+            }
+            return lineas.ToString();
         }
 
         [Fact]
@@ -121,6 +159,8 @@ namespace KNmActheBD.Tests
             int errores;
             Assert.Equal(DBNull.Value, acthe.AS_ApplyUpdates("prov", new byte[] { 1, 2 }, 0, out errores, ref owner));
             Assert.Equal(0, errores);
+            string lineas = Lento(() => acthe.AS_ApplyUpdates("prov", new byte[] { 1, 2 }, 0, out errores, ref owner));
+            Assert.Single(lineas.Split('\n'), linea => linea.Contains("AS_ApplyUpdates"));
         }
 
         [Fact]
@@ -199,6 +239,8 @@ namespace KNmActheBD.Tests
             Assert.Equal(new object[] { "SELECT 1" }, datos);
             Assert.Equal(1, acthe.EjecutarSQL(new object[] { "" }, out datos, out error));
             Assert.Equal("La sentencia SQL está vacía", error);
+            string lineas = Lento(() => acthe.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
+            Assert.Single(lineas.Split('\n'), linea => linea.Contains("EjecutarSQL"));
         }
 
         [Fact]

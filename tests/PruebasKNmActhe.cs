@@ -92,9 +92,9 @@ namespace KNmActheBD.Tests
 
         /// <summary>
         /// Hace una llamada que el servidor atiende después de que vence el tiempo de espera del
-        /// canal, acortado a un segundo; devuelve las líneas que escribió el servidor.
+        /// canal, acortado a un segundo; el servidor debe recibir la operación una sola vez.
         /// </summary>
-        private string Lento(Action llamada)
+        private void Lento(string operacion, Action llamada)
         {
             object canal = typeof(KNmActhe).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(acthe);
             ((IContextChannel)canal).OperationTimeout = TimeSpan.FromSeconds(1);
@@ -109,7 +109,7 @@ namespace KNmActheBD.Tests
             {
                 Console.SetOut(consola);
             }
-            return lineas.ToString();
+            Assert.Single(lineas.ToString().Split('\n'), linea => linea.Contains(operacion));
         }
 
         [Fact]
@@ -159,8 +159,7 @@ namespace KNmActheBD.Tests
             int errores;
             Assert.Equal(DBNull.Value, acthe.AS_ApplyUpdates("prov", new byte[] { 1, 2 }, 0, out errores, ref owner));
             Assert.Equal(0, errores);
-            string lineas = Lento(() => acthe.AS_ApplyUpdates("prov", new byte[] { 1, 2 }, 0, out errores, ref owner));
-            Assert.Single(lineas.Split('\n'), linea => linea.Contains("AS_ApplyUpdates"));
+            Lento("AS_ApplyUpdates", () => acthe.AS_ApplyUpdates("prov", new byte[] { 1, 2 }, 0, out errores, ref owner));
         }
 
         [Fact]
@@ -239,8 +238,7 @@ namespace KNmActheBD.Tests
             Assert.Equal(new object[] { "SELECT 1" }, datos);
             Assert.Equal(1, acthe.EjecutarSQL(new object[] { "" }, out datos, out error));
             Assert.Equal("La sentencia SQL está vacía", error);
-            string lineas = Lento(() => acthe.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
-            Assert.Single(lineas.Split('\n'), linea => linea.Contains("EjecutarSQL"));
+            Lento("EjecutarSQL", () => acthe.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace KNmActheBD
 
     {
 
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
@@ -94,9 +94,9 @@ namespace KNmActheBD
 
         private string g_Txterror;//Variable auxiliar que almacena los datos de error del login
 
-        private string g_valueA;
+        private string g_servidor;
 
-        private string g_valueB;
+        private string g_puerto;
 
 
 
@@ -124,7 +124,7 @@ namespace KNmActheBD
 
         {
 
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
 
             int resultado = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
 
@@ -143,18 +143,18 @@ namespace KNmActheBD
 
 
         /// <summary>
-        /// Each call builds a new channel from the two values and replaces the current one, which is
-        /// aborted; the values are kept for InicializaServer.
+        /// Each call builds a new channel to the server and port and replaces the current one, which
+        /// is aborted; both are kept for InicializaServer.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
 
         {
 
-            g_valueA = valueA;
+            g_servidor = pStServidor;
 
-            g_valueB = valueB;
+            g_puerto = pStPuerto;
 
-            KactusDiscovery.ServiceWrapper<IKNmActheWCF> _channel = new KactusDiscovery.ServiceWrapper<IKNmActheWCF>(valueA, valueB);
+            KactusDiscovery.ServiceWrapper<IKNmActheWCF> _channel = new KactusDiscovery.ServiceWrapper<IKNmActheWCF>(pStServidor, pStPuerto);
 
             if (this.com != null) ((IClientChannel)this.com).Abort();
 

@@ -9,14 +9,14 @@ namespace KactusDiscovery
     public class ServiceWrapper<T>
     {
         /// <summary>
-        /// Crea el canal hacia net.tcp://{valueA}:{valueB}/KNmActheWCF, sin seguridad; net.tcp da la
-        /// sesión que pide el contrato.
+        /// Crea el canal hacia net.tcp://{pStServidor}:{pStPuerto}/KNmActheWCF, sin seguridad; net.tcp
+        /// da la sesión que pide el contrato.
         /// </summary>
-        /// <param name="valueA">Servidor</param>
-        /// <param name="valueB">Puerto TCP</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="pStServidor">Servidor</param>
+        /// <param name="pStPuerto">Puerto TCP</param>
+        public ServiceWrapper(string pStServidor, string pStPuerto)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmActheWCF"));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + pStServidor + ":" + pStPuerto + "/KNmActheWCF"));
             Channel = factory.CreateChannel();
         }
 

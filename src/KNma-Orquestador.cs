@@ -226,7 +226,7 @@ namespace KNmActheBD
 
             }
 
-            catch (CommunicationException ex)
+            catch (CommunicationException)
 
             {
 
@@ -340,7 +340,7 @@ namespace KNmActheBD
 
             }
 
-            catch (CommunicationException ex)
+            catch (CommunicationException)
 
             {
 
@@ -354,7 +354,7 @@ namespace KNmActheBD
 
             }
 
-            catch (TimeoutException t)
+            catch (TimeoutException)
 
             {
 
@@ -417,7 +417,7 @@ namespace KNmActheBD
 
             }
 
-            catch (CommunicationException ex)
+            catch (CommunicationException)
 
             {
 
@@ -477,7 +477,7 @@ namespace KNmActheBD
 
             }
 
-            catch (CommunicationException ex)
+            catch (CommunicationException)
 
             {
 
@@ -539,7 +539,7 @@ namespace KNmActheBD
 
             }
 
-            catch (CommunicationException ex)
+            catch (CommunicationException)
 
             {
 
@@ -605,7 +605,7 @@ namespace KNmActheBD
 
             }
 
-            catch (CommunicationException ex)
+            catch (CommunicationException)
 
             {
 
@@ -1214,7 +1214,7 @@ namespace KNmActheBD
 
             }
 
-            catch (CommunicationException ex)
+            catch (CommunicationException)
 
             {
                 // The retry first rebuilds the channel and logs in again with the stored

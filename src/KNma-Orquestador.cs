@@ -1074,9 +1074,7 @@ namespace KNmActheBD
             {
                 object[] _pDataIN = (object[])pDataIN;
 
-                int intRes = com.GenerarRMT(_pDataIN);
-
-                return intRes;
+                return com.GenerarRMT(_pDataIN);
 
             }
 

@@ -82,7 +82,7 @@ namespace KNmActheBD
 
         // Variable genéricas
 
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 
 
@@ -249,7 +249,7 @@ namespace KNmActheBD
                 // is rebuilt for the next call.
                 InicializaServer();
 
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
 
             }
 
@@ -433,7 +433,7 @@ namespace KNmActheBD
 
                 // Unlike the connection case, a timeout here is not retried; the caller receives
                 // the exception type name followed by the inactivity message.
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
 
             }
 
@@ -491,7 +491,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
 
             }
 
@@ -553,7 +553,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
 
             }
 
@@ -619,7 +619,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
 
             }
 
@@ -682,7 +682,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
 
             }
 
@@ -850,7 +850,7 @@ namespace KNmActheBD
 
                 // Generic never reconnects: both connection and timeout failures are reported as
                 // the inactivity message, prompting the user to sign in again.
-                throw new COMException(ex.GetType().FullName + this.Message);
+                throw new COMException(ex.GetType().FullName + this.MensajeInactividad);
 
             }
 
@@ -858,7 +858,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(t.GetType().FullName + this.Message);
+                throw new COMException(t.GetType().FullName + this.MensajeInactividad);
 
             }
 
@@ -908,7 +908,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
 
             }
 
@@ -916,7 +916,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
 
             }
 
@@ -962,7 +962,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
 
             }
 
@@ -970,7 +970,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
 
             }
 
@@ -1031,7 +1031,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
 
             }
 
@@ -1039,7 +1039,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
 
             }
 
@@ -1090,7 +1090,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
 
             }
 
@@ -1098,7 +1098,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
 
             }
 
@@ -1147,7 +1147,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(ex.GetType().FullName + "  " + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.MensajeInactividad);
 
             }
 
@@ -1155,7 +1155,7 @@ namespace KNmActheBD
 
             {
 
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
 
             }
 
@@ -1238,7 +1238,7 @@ namespace KNmActheBD
                 // The statement may already have run on the server, so it is not sent again; the
                 // channel is rebuilt for the next call.
                 InicializaServer();
-                throw new COMException(t.GetType().FullName + "  " + this.Message);
+                throw new COMException(t.GetType().FullName + "  " + this.MensajeInactividad);
 
             }
 
